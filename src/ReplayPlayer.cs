@@ -1,0 +1,81 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+public struct characterState {
+    public Vector3 rootPosition;
+    public Quaternion[] jointRotations;
+
+    public characterState(Vector3 _rootPosition, Quaternion[] _jointRotations) {
+        rootPosition = _rootPosition;
+        jointRotations = _jointRotations;
+
+    }
+}
+
+public class ReplayPlayer : MonoBehaviour {
+
+    Transform[] transforms;
+    Transform root;
+
+    private void Start() {
+        if (Replay.playing) StartReplay();
+    }
+
+    public void StartReplay() {
+        if (!Replay.replayAvailable) return;
+
+        transforms = GetComponentsInChildren<Transform>();
+        // The first child is taken as the root whose position is replayed.
+        root = transform.GetChild(0);
+
+        var r = GetComponentsInChildren<Rigidbody>();
+        // Kinematic bodies let the replay set transforms without physics fighting back.
+        foreach (Rigidbody r_ in r) r_.isKinematic = true;
+
+        StartCoroutine(Play());
+    }
+
+    IEnumerator Play() {
+
+        var replay = Replay.GetReplay();
+
+        // Needs at least two snapshots. For example, 10 snapshots at resolution 5 give 40 steps,
+        // which use the 2 first dequeues plus 8 more.
+        int totalPFrames = (replay.Count - 2) * Replay.resolution;
+        int res = Replay.resolution;
+
+        characterState currentState = replay.Dequeue(), nextState = replay.Dequeue();
+
+        for (int PFrame = 0; PFrame < totalPFrames; PFrame++) {
+            // On every resolution-th step the next snapshot is loaded. The steps in between blend
+            // toward it.
+            if (PFrame % res == 0) { //in keys laden
+
+                currentState = nextState;
+                nextState = replay.Dequeue();
+
+                root.position = currentState.rootPosition;
+                for (int i = 0; i < transforms.Length; i++) {
+                    transforms[i].rotation = currentState.jointRotations[i];
+                }
+                
+
+            } else {
+                // The blend fraction runs 0.2, 0.4, 0.6 and 0.8 at resolution 5.
+                float perc = (float)(PFrame % res) / res;
+
+                for (int i = 0; i < transforms.Length; i++) {
+                    transforms[i].rotation = Quaternion.Lerp(currentState.jointRotations[i], nextState.jointRotations[i], perc);
+                }
+                root.position = Vector3.Lerp(currentState.rootPosition, nextState.rootPosition, perc);
+
+            }
+
+            yield return new WaitForFixedUpdate();
+        }
+
+        Transform finishedText = GameObject.Find("Canvas").transform.Find("LevelFinished");
+        finishedText.gameObject.SetActive(true);
+    }
+}

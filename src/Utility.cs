@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[ExecuteInEditMode()]
+public class Utility : MonoBehaviour
+{
+    public Font font;
+    private Text[] texts;
+    public bool update;
+
+    void Start()
+    {
+        // Texts are gathered once, so inactive or later-created Text objects keep their font.
+        texts = FindObjectsOfType<Text>();
+    }
+
+    public void updateFont()
+    {
+        update = false;
+        foreach(Text text in texts)
+        {
+            text.font = font;
+        }
+    }
+}
