@@ -14,6 +14,15 @@ public class Utility : MonoBehaviour
         texts = FindObjectsOfType<Text>();
     }
 
+    void Update()
+    {
+        // The designer's switch: setting update applies the font once.
+        if (update)
+        {
+            updateFont();
+        }
+    }
+
     public void updateFont()
     {
         update = false;
