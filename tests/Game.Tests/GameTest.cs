@@ -21,10 +21,13 @@ public abstract class GameTest : IDisposable
         Application.persistentDataPath = dataPath;
     }
 
+    /// <summary>No script may have thrown along the way.</summary>
     public void Dispose()
     {
+        System.Exception[] errors = Engine.errors.ToArray();
         Engine.EndWorld();
         Directory.Delete(dataPath, true);
+        Assert.Empty(errors);
     }
 
     /// <summary>Starts as the example does, then loads the scene.</summary>
