@@ -93,7 +93,7 @@ public static class Scenes
 
     static void BuildLevel1()
     {
-        LevelScene level = BuildLevel(Level1);
+        BuildLevel(Level1);
         Trampoline();
         GameObject finish = Make("Finish", null, 0, 0, 20);
         BeveledCube cube = finish.AddComponent<BeveledCube>();

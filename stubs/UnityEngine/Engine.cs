@@ -284,6 +284,7 @@ namespace UnityEngine
         {
             try { action(); }
             catch (TargetInvocationException e) { Log(e.InnerException); }
+            catch (Exception e) { Log(e); }
         }
 
         static void Log(Exception e)

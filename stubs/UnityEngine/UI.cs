@@ -73,7 +73,7 @@ namespace UnityEngine.EventSystems
         {
             if (!target.activeInHierarchy) return false;
             T[] handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || b.enabled).ToArray();
-            foreach (T handler in handlers) functor(handler, eventData);
+            foreach (T handler in handlers) Engine.Guard(() => functor(handler, eventData));
             return handlers.Length > 0;
         }
     }
