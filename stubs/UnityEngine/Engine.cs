@@ -338,7 +338,6 @@ namespace UnityEngine
         static HashSet<string> pressing = new HashSet<string>(), releasing = new HashSet<string>();
         static Dictionary<string, string[]> buttons;
 
-        public static bool GetKey(string key) { return held.Contains(key); }
         public static bool GetKeyDown(string key) { return down.Contains(key); }
         public static bool GetKeyUp(string key) { return up.Contains(key); }
 
