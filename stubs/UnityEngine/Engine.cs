@@ -40,7 +40,7 @@ namespace UnityEngine
             building++;
             try { builders[name](); }
             finally { building--; }
-            foreach (GameObject g in objects.ToList()) Sync(g);
+            foreach (GameObject root in objects.Where(g => g.transform.parent == null).ToList()) Sync(root);
         }
 
         /// <summary>Ends every object, kept ones too, and the engine's own state.</summary>

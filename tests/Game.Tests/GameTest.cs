@@ -46,5 +46,14 @@ public abstract class GameTest : IDisposable
     protected static GameObject Find(string path) { return Engine.Find(path); }
     protected static bool Active(string path) { return Find(path).activeInHierarchy; }
     protected static string Text(string path) { return Find(path).GetComponent<Text>().text; }
+    /// <summary>With the pref background at 0, the scene's camera hides its layers.</summary>
+    protected static void AssertBackgroundOffHidesLayers(string scene)
+    {
+        PlayerPrefs.SetInt("background", 0);
+        Engine.LoadScene(scene);
+        Run("frames 1");
+        Assert.False(Active("Layer1") || Active("Layer2"));
+    }
+
     protected static JointSpring Spring(string part) { return Find(part).GetComponent<HingeJoint>().spring; }
 }

@@ -114,10 +114,7 @@ public class LevelTests : GameTest
         foreach (string layer in new[] { "Layer1", "Layer2" })
             Assert.InRange(cam.position.z - Find(layer).transform.position.z, -14f, 14f);
 
-        PlayerPrefs.SetInt("background", 0);
-        Engine.LoadScene("Level1");
-        Run("frames 1");
-        Assert.False(Active("Layer1") || Active("Layer2"));
+        AssertBackgroundOffHidesLayers("Level1");
     }
 
     [Fact]

@@ -115,10 +115,7 @@ public class MenuTests : GameTest
         Run("frames 10");
         Assert.All(new[] { "Layer1", "Layer2" }, l => Assert.InRange(cam.position.z - Find(l).transform.position.z, -11f, 11f));
 
-        PlayerPrefs.SetInt("background", 0);
-        Engine.LoadScene("LevelSelection");
-        Run("frames 1");
-        Assert.False(Active("Layer1") || Active("Layer2"));
+        AssertBackgroundOffHidesLayers("LevelSelection");
     }
 
     [Fact]
