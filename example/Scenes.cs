@@ -37,7 +37,8 @@ public static class Scenes
     static void BuildLevelSelection()
     {
         Make("Loader").AddComponent<Loader>();
-        Set(Camera().AddComponent<CamScrolling>(), "layers", Layers());
+        GameObject camera = Camera();
+        Set(camera.AddComponent<CamScrolling>(), "layers", Layers(camera));
         Make("LevelSelection").AddComponent<LevelSelection>();
 
         GameObject canvas = Make("Canvas");
@@ -184,7 +185,8 @@ public static class Scenes
         level.floor.AddComponent<BoxCollider>().size = new Vector3(1, 1, 200);
         level.floor.AddComponent<FloorCollision>();
 
-        Set(Camera().AddComponent<Cam>(), "layers", Layers());
+        GameObject camera = Camera();
+        Set(camera.AddComponent<Cam>(), "layers", Layers(camera));
 
         GameObject canvas = level.canvas = Make("Canvas");
         Set(input, "reset", Button("Reset", canvas), "left", Button("Left", canvas), "right", Button("Right", canvas), "flip", Button("Flip", canvas));
@@ -194,8 +196,7 @@ public static class Scenes
         GameObject scoreBar = Make("ScoreBar", canvas);
         for (int i = 1; i <= 5; i++)
         {
-            Make(i.ToString(), scoreBar).AddComponent<Image>();
-            scoreBar.transform.Find(i.ToString()).gameObject.SetActive(false);
+            Make(i.ToString(), scoreBar).AddComponent<Image>().gameObject.SetActive(false);
         }
         GameObject finished = Make("Finished", canvas);
         Circles(finished);
@@ -253,10 +254,9 @@ public static class Scenes
         return camera;
     }
 
-    /// <summary>Two background layers at different depths (x), each a blank placeholder sprite.</summary>
-    static Transform[] Layers()
+    /// <summary>Two background layers under the camera at different depths (x), each a blank placeholder sprite.</summary>
+    static Transform[] Layers(GameObject camera)
     {
-        GameObject camera = Engine.Find("Main Camera");
         Transform[] layers = new Transform[2];
         float[] depths = { -3, -8 };
         for (int i = 0; i < layers.Length; i++)
