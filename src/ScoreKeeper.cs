@@ -72,7 +72,7 @@ public class ScoreKeeper : MonoBehaviour {
 
     // Handles crash state. If in hard mode, game ends and fades out; otherwise:
     //  - Resets rotation count
-    //  - Adds current score to total score and displays it
+    //  - Displays the total score, which already holds every landed trick
     //  - Displays ComboBroken as a trick, resets combo counter
     public void onCrash() {
         if (Loader.Instance.hardMode) {
@@ -85,11 +85,8 @@ public class ScoreKeeper : MonoBehaviour {
 
         } else  {
             totalRotation = 0f;
-            // currentScore still holds the last landed trick's score here, so it is added to the
-            // total once more before being zeroed.
-            totalScore += currentScore;
             if (comboCount > 0) { StartCoroutine(displayTrick("Combo Broken", 1.2f, failedColor)); }
-            StartCoroutine(displayScore(currentScore));
+            StartCoroutine(displayScore(0));
             comboCount = 0;
             currentScore = 0;
             
@@ -164,7 +161,6 @@ public class ScoreKeeper : MonoBehaviour {
 
             scoreText.SetActive(false);
             trickText.SetActive(false);
-            totalScore += currentScore;
             // Measured while time still runs at normal scale; it must be read before timeScale is
             // lowered below.
             double time = Time.timeSinceLevelLoad*2;
@@ -217,7 +213,7 @@ public class ScoreKeeper : MonoBehaviour {
 
     string Time2String(double seconds) {
         TimeSpan T = TimeSpan.FromSeconds(seconds);
-        return $"{T.Minutes:D2}:{T.Seconds:D2}.{T.Milliseconds:D2}";
+        return $"{T.Minutes:D2}:{T.Seconds:D2}.{T.Milliseconds:D3}";
     }
     
     string Time2String2(double seconds) {

@@ -47,6 +47,6 @@ public class InfiniteTests : GameTest
         Run("frames 70", "turn HIPS -360 8", "touch shin.L Floor", "frames 10", "down Canvas/Reset", "frames 2");
         Assert.False(player == null);
         Assert.True(Active("Canvas/Finished"));
-        Assert.Equal(200, Loader.Instance.highScoreData.GetHighScore("Infinite").highScore);
+        Assert.Equal(100, Loader.Instance.highScoreData.GetHighScore("Infinite").highScore);
     }
 }

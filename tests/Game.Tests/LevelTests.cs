@@ -158,7 +158,7 @@ public class LevelTests : GameTest
         Run("touch head Floor");
         Assert.Equal("Combo Broken", Text("TrickText"));
         Run("frames 80");
-        Assert.Equal(("Score: 00200", "x0"), (Text("ScoreText"), Text("ComboText")));
+        Assert.Equal(("Score: 00100", "x0"), (Text("ScoreText"), Text("ComboText")));
         Assert.False(Active("ScoreBar/1"));
     }
 
@@ -182,8 +182,7 @@ public class LevelTests : GameTest
     {
         Load("Level1", hardMode: true);
         Run("frames 70", "turn HIPS -360 8", "touch shin.L Floor", "frames 10", "touch HIPS Finish", "frames 150");
-        // As on a crash, the total gains the last trick once more.
-        Assert.Equal(("00200", "1"), (Text("ScoreCircle/Score"), Text("ComboCircle/Combo")));
+        Assert.Equal(("00100", "1"), (Text("ScoreCircle/Score"), Text("ComboCircle/Combo")));
         Assert.StartsWith("00:01.", Text("TimeCircle/Time"));
         Assert.Equal((true, false, false), (Active("TimeCircle/Star"), Active("ScoreCircle/Star"), Active("ComboCircle/Star")));
         Assert.True(Active("Canvas/Skull"));
@@ -192,7 +191,7 @@ public class LevelTests : GameTest
         Run("frames 200", "touch HIPS Finish", "frames 150");
         Loader.Instance.highScoreData = JsonUtility.FromJson<HighScoreData>(File.ReadAllText(Path.Combine(dataPath, "HighScores.json")));
         HighScore best = Loader.Instance.highScoreData.GetHighScore("Level1");
-        Assert.Equal((200, 1), (best.highScore, best.bestCombo));
+        Assert.Equal((100, 1), (best.highScore, best.bestCombo));
         Assert.InRange(best.bestTime, 1, 2);
     }
 
