@@ -30,12 +30,12 @@ public static class Json2Poses
             for(int j = 0; j < jsonPose["affectedJoints"].Count; j++ )
             {
                 JsonData jsonJoint = jsonPose["affectedJoints"][j];
-                // LitJson reads JSON numbers as double, so the value is cast to double before
-                // float. Integer values such as 1 would fail this cast.
+                // LitJson reads a number with a decimal point as double and a whole number such as
+                // 1 as int, and casts only to the type it read, so each value is cast by its type.
                 pose.Add(new JointPose(
                     stringKey: (string)jsonJoint["stringKey"],
-                    strength: (float) (double) jsonJoint["strength"],
-                    targetPosition: (float) (double) jsonJoint["targetPos"]));
+                    strength: (float) (jsonJoint["strength"].IsInt ? (int) jsonJoint["strength"] : (double) jsonJoint["strength"]),
+                    targetPosition: (float) (jsonJoint["targetPos"].IsInt ? (int) jsonJoint["targetPos"] : (double) jsonJoint["targetPos"])));
             }
                 
 

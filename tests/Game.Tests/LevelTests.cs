@@ -24,6 +24,19 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void PosesReadWholeNumbersAsWellAsDecimals()
+    {
+        string file = Path.Combine(System.AppContext.BaseDirectory, "Resources", "wholePoses.json");
+        File.WriteAllText(file, "{\"Poses\":[{\"name\":\"p\",\"affectedJoints\":[{\"stringKey\":\"shin.L\",\"strength\":100,\"targetPos\":30.5}]}]}");
+        try
+        {
+            JointPose joint = Json2Poses.Parse("wholePoses")["p"].affectedJoints[0];
+            Assert.Equal((100f, 30.5f), (joint.strength, joint.targetPosition));
+        }
+        finally { File.Delete(file); }
+    }
+
+    [Fact]
     public void BackByKeySetsTheFeetRaisesTheArmsAndExtendsTheThighs()
     {
         Load("Level1");
