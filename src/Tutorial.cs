@@ -35,13 +35,19 @@ public class Tutorial : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Subscribed in Start with no matching unsubscribe in this class.
+        // Subscribed in Start and removed in OnDestroy, so a reloaded stage leaves no old handlers.
         EventManager.OnGroundContact += Contact;
         EventManager.OnCrash += Failed;
 
         input = GetComponent<PlayerInput>();
         player = GetComponent<RagdollController>();
         StartCoroutine(TutorialRoutine());
+    }
+
+    void OnDestroy()
+    {
+        EventManager.OnGroundContact -= Contact;
+        EventManager.OnCrash -= Failed;
     }
 
     private IEnumerator TutorialRoutine()
@@ -126,6 +132,7 @@ public class Tutorial : MonoBehaviour
             // WaitForContact clears failed first, so only a crash after this point counts against
             // the landing.
             yield return StartCoroutine(WaitForContact());
+            yield return new WaitForSeconds(.1f);
             
             if(failed){
                 
@@ -222,6 +229,7 @@ public class Tutorial : MonoBehaviour
             }
             Time.timeScale = .5f;
             yield return StartCoroutine(WaitForContact());
+            yield return new WaitForSeconds(.1f);
             
             if(failed){
                 
@@ -243,6 +251,7 @@ public class Tutorial : MonoBehaviour
             // trick name.
             yield return new WaitUntil(() => root.transform.position.y > 1 || failed);
             yield return StartCoroutine(WaitForContact());
+            yield return new WaitForSeconds(.1f);
             if(failed){
                 
                 yield return StartCoroutine(ShowPanel("Backflip x 2:\n\nTry landing on your feet, you can do it! It's all about timing. \nIf you are having trouble, press the \"Previous\" button, to go back to the last step.",true));
@@ -255,6 +264,7 @@ public class Tutorial : MonoBehaviour
             }
             yield return new WaitUntil(() => root.transform.position.y > 1 || failed);
             yield return StartCoroutine(WaitForContact());
+            yield return new WaitForSeconds(.1f);
             if(failed){
                 
                 yield return StartCoroutine(ShowPanel("Backflip x 2:\n\nTry landing on your feet, you can do it! It's all about timing. \nIf you are having trouble, press the \"Previous\" button, to go back to the last step.",true));
@@ -335,6 +345,7 @@ public class Tutorial : MonoBehaviour
             tuck.SetActive(false);
             Time.timeScale = .5f;
             yield return StartCoroutine(WaitForContact());
+            yield return new WaitForSeconds(.1f);
             
             if(failed){
                 
@@ -356,6 +367,7 @@ public class Tutorial : MonoBehaviour
 
             yield return new WaitUntil(() => root.transform.position.y > 1 || failed);
             yield return StartCoroutine(WaitForContact());
+            yield return new WaitForSeconds(.1f);
             if(failed){
                 
                 yield return StartCoroutine(ShowPanel("Double-Backflip:\n\nTry landing on your feet, you can do it! It's all about timing. \nIf you are having trouble, press the \"Previous\" button, to go back to the last step.",true));

@@ -206,6 +206,7 @@ namespace UnityEngine
             foreach (Transform t in Descendants(root.transform).Prepend(root.transform).ToList())
             {
                 t.gameObject.destroyed = true;
+                foreach (MonoBehaviour m in t.gameObject.components.OfType<MonoBehaviour>()) if (m.awoken) m.Call("OnDestroy");
                 foreach (Component c in t.gameObject.components) c.destroyed = true;
                 objects.Remove(t.gameObject);
             }

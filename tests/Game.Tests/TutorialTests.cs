@@ -80,6 +80,14 @@ public class TutorialTests : GameTest
     }
 
     [Fact]
+    public void StageFourFailsACrashThatComesJustAfterTheLanding()
+    {
+        LoadStage(4);
+        Run("touch shin.L Floor", "frames 2", "turn HIPS -360 8", "move HIPS 0 0.5 0", "touch shin.L Floor", "frames 1", "touch head Floor", "frames 20");
+        Assert.StartsWith("Backflip x 2:\n\nTry landing on your feet", Text("Panel/Text"));
+    }
+
+    [Fact]
     public void SkipAndPreviousStayWithinTheStagesAndTheLastOneEndsAtTheFinishCube()
     {
         LoadStage(0);
