@@ -29,8 +29,8 @@ public class LevelDisplay : MonoBehaviour
 
         transform.Find("Skull").gameObject.SetActive(highScore.hardMode);
 
-        // Adds a listener each time the panel opens and never removes old ones, so after several
-        // levels have been viewed one click runs several loads.
+        // The listener of a level viewed before is removed first, so one click loads only this level.
+        transform.Find("PlayButton").GetComponent<Button>().onClick.RemoveAllListeners();
         transform.Find("PlayButton").GetComponent<Button>().onClick.AddListener(() => {Loader.Instance.loadScene(levelData.sceneName);});
     }
 

@@ -357,7 +357,8 @@ public class RagdollController : MonoBehaviour {
 
     public void onFlipButtonUp() {
         StopCoroutine(current);
-        bodyMovement = true;
+        // Steering stays off during playback, as Start left it.
+        bodyMovement = !Replay.playing;
 
         current = StartCoroutine(ApplyPose(poses["crouchStraight"], 0.1f, 40, true));
 

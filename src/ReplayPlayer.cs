@@ -40,20 +40,20 @@ public class ReplayPlayer : MonoBehaviour {
 
         var replay = Replay.GetReplay();
 
-        // Needs at least two snapshots. For example, 10 snapshots at resolution 5 give 40 steps,
-        // which use the 2 first dequeues plus 8 more.
-        int totalPFrames = (replay.Count - 2) * Replay.resolution;
+        // For example, 10 snapshots at resolution 5 give 46 steps: the first dequeue plus 9 more,
+        // and the last step shows the final snapshot itself.
+        int totalPFrames = (replay.Count - 1) * Replay.resolution;
         int res = Replay.resolution;
 
-        characterState currentState = replay.Dequeue(), nextState = replay.Dequeue();
+        characterState nextState = replay.Dequeue(), currentState = nextState;
 
-        for (int PFrame = 0; PFrame < totalPFrames; PFrame++) {
+        for (int PFrame = 0; PFrame <= totalPFrames; PFrame++) {
             // On every resolution-th step the next snapshot is loaded. The steps in between blend
             // toward it.
             if (PFrame % res == 0) { //in keys laden
 
                 currentState = nextState;
-                nextState = replay.Dequeue();
+                nextState = replay.Count > 0 ? replay.Dequeue() : currentState;
 
                 root.position = currentState.rootPosition;
                 for (int i = 0; i < transforms.Length; i++) {

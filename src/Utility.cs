@@ -28,7 +28,8 @@ public class Utility : MonoBehaviour
         update = false;
         foreach(Text text in texts)
         {
-            text.font = font;
+            // A Text destroyed since Start is skipped, so the loop goes on to the rest.
+            if (text != null) text.font = font;
         }
     }
 }
