@@ -30,12 +30,10 @@ public static class Json2Poses
             for(int j = 0; j < jsonPose["affectedJoints"].Count; j++ )
             {
                 JsonData jsonJoint = jsonPose["affectedJoints"][j];
-                // LitJson reads a number with a decimal point as double and a whole number such as
-                // 1 as int, and casts only to the type it read, so each value is cast by its type.
                 pose.Add(new JointPose(
                     stringKey: (string)jsonJoint["stringKey"],
-                    strength: (float) (jsonJoint["strength"].IsInt ? (int) jsonJoint["strength"] : (double) jsonJoint["strength"]),
-                    targetPosition: (float) (jsonJoint["targetPos"].IsInt ? (int) jsonJoint["targetPos"] : (double) jsonJoint["targetPos"])));
+                    strength: ToFloat(jsonJoint["strength"]),
+                    targetPosition: ToFloat(jsonJoint["targetPos"])));
             }
                 
 
@@ -44,5 +42,14 @@ public static class Json2Poses
         }
 
         return result;
+    }
+
+    /// <summary>
+    /// LitJson reads a number with a decimal point as double and a whole number such as 1 as int,
+    /// and casts only to the type it read, so the value is cast by its type.
+    /// </summary>
+    private static float ToFloat(JsonData number)
+    {
+        return (float) (number.IsInt ? (int) number : (double) number);
     }
 }
