@@ -105,21 +105,21 @@ public class ScoreKeeper : MonoBehaviour {
         // The multiplier is the combo count plus one, capped at 5, so the first trick in a chain
         // scores x1 and the sixth and later score x5. Example: a third consecutive
         // Double-Frontflip gives 300 * 3 = 900.
-        int comboMultiplayer = Mathf.Clamp(comboCount + 1, 1, 5);
+        int comboMultiplier = Mathf.Clamp(comboCount + 1, 1, 5);
         // Rounds accumulated degrees to whole turns, so 300° counts as 1 and 170° as 0; negative
         // totals are backflips, positive are frontflips. Anything beyond five turns in either
         // direction, or under half a turn, falls to "none".
         switch ((int)Mathf.Round(totalRotation / 360)) {
-            case -1: currentScore = 100 * comboMultiplayer;  trickName = "Backflip \n" + currentScore; break;
-            case -2: currentScore = 200 * comboMultiplayer;  trickName = "Double-Backflip \n" + currentScore; break;
-            case -3: currentScore = 400 * comboMultiplayer;  trickName = "Triple-Backflip \n" + currentScore; break;
-            case -4: currentScore = 600 * comboMultiplayer;  trickName = "Quad-Backflip \n" + currentScore; break;
-            case -5: currentScore = 1000 * comboMultiplayer; trickName = "Quint-Backflip \n" + currentScore; break;
-            case 1: currentScore = 200 * comboMultiplayer;   trickName = "Frontflip \n" + currentScore; break;
-            case 2: currentScore = 300 * comboMultiplayer;   trickName = "Double-Frontflip \n" + currentScore; break;
-            case 3: currentScore = 500 * comboMultiplayer;   trickName = "Triple-Frontflip \n" + currentScore; break;
-            case 4: currentScore = 700 * comboMultiplayer;   trickName = "Quad-Frontflip \n" + currentScore; break;
-            case 5: currentScore = 1000 * comboMultiplayer;  trickName = "Quint-Frontflip \n" + currentScore; break;
+            case -1: currentScore = 100 * comboMultiplier;  trickName = "Backflip \n" + currentScore; break;
+            case -2: currentScore = 200 * comboMultiplier;  trickName = "Double-Backflip \n" + currentScore; break;
+            case -3: currentScore = 400 * comboMultiplier;  trickName = "Triple-Backflip \n" + currentScore; break;
+            case -4: currentScore = 600 * comboMultiplier;  trickName = "Quad-Backflip \n" + currentScore; break;
+            case -5: currentScore = 1000 * comboMultiplier; trickName = "Quint-Backflip \n" + currentScore; break;
+            case 1: currentScore = 200 * comboMultiplier;   trickName = "Frontflip \n" + currentScore; break;
+            case 2: currentScore = 300 * comboMultiplier;   trickName = "Double-Frontflip \n" + currentScore; break;
+            case 3: currentScore = 500 * comboMultiplier;   trickName = "Triple-Frontflip \n" + currentScore; break;
+            case 4: currentScore = 700 * comboMultiplier;   trickName = "Quad-Frontflip \n" + currentScore; break;
+            case 5: currentScore = 1000 * comboMultiplier;  trickName = "Quint-Frontflip \n" + currentScore; break;
             default: trickName = "none"; break;
         }
         // Cleared on every landing, scored or not, so rotation from a failed jump never carries
@@ -199,8 +199,7 @@ public class ScoreKeeper : MonoBehaviour {
         // Counts from totalScore minus the difference up to totalScore over about half a second,
         // then sets the exact total so rounding can't leave it short.
         for (float i = 1; i >= 0; i -= Time.deltaTime * 2) {
-            int temp = Mathf.RoundToInt(totalScore - scoreDifference * i);
-            t.text = scoreString(temp);
+            t.text = scoreString(Mathf.RoundToInt(totalScore - scoreDifference * i));
             yield return null;
         }
         t.text = scoreString(totalScore);
@@ -243,7 +242,7 @@ public class ScoreKeeper : MonoBehaviour {
     IEnumerator CountUp(Text text, ContentType type, double value) {
         // The step is clamped to exactly 1 so the last frame shows the full value, then the loop
         // breaks; the bound of 2 only lets that clamped pass run.
-        for (float i = 0; i < 2; i += Time.unscaledDeltaTime * 1) {
+        for (float i = 0; i < 2; i += Time.unscaledDeltaTime) {
             if (i >= 1f) {
                 i = 1.0f;
             }
