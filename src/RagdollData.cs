@@ -36,10 +36,10 @@ public class RagdollData : MonoBehaviour {
 
         joints = new Dictionary<string, HingeJoint>();
 
-        HingeJoint[] joint = GetComponentsInChildren<HingeJoint>();
+        HingeJoint[] hingeJoints = GetComponentsInChildren<HingeJoint>();
 
         //Vereinfachung der Gelenkeigenschaften, werden in Joints dictionary geschrieben, Spring Einstellungen werden auf default Wert gesetzt
-        foreach (HingeJoint h in joint) {
+        foreach (HingeJoint h in hingeJoints) {
 
             h.useSpring = useSpring;
 
@@ -51,9 +51,9 @@ public class RagdollData : MonoBehaviour {
             joints.Add(h.gameObject.name, h);
         }
 
-        Rigidbody[] body = GetComponentsInChildren<Rigidbody>();
+        Rigidbody[] bodies = GetComponentsInChildren<Rigidbody>();
 
-        foreach (Rigidbody b in body) {
+        foreach (Rigidbody b in bodies) {
 
             // The mass field is a multiplier on each body's existing mass, not an absolute value.
             b.mass *= mass;
@@ -70,8 +70,8 @@ public class RagdollData : MonoBehaviour {
             if (b.gameObject.name == "foot.R" || b.gameObject.name == "foot.L") b.collisionDetectionMode = CollisionDetectionMode.Continuous;
         }
 
-        Collider[] collider = GetComponentsInChildren<Collider>();
-        foreach (Collider c in collider) c.material = defaultMaterial;
+        Collider[] colliders = GetComponentsInChildren<Collider>();
+        foreach (Collider c in colliders) c.material = defaultMaterial;
 
         root.maxAngularVelocity = 1000;
 

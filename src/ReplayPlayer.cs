@@ -29,9 +29,9 @@ public class ReplayPlayer : MonoBehaviour {
         // The first child is taken as the root whose position is replayed.
         root = transform.GetChild(0);
 
-        var r = GetComponentsInChildren<Rigidbody>();
+        var bodies = GetComponentsInChildren<Rigidbody>();
         // Kinematic bodies let the replay set transforms without physics fighting back.
-        foreach (Rigidbody r_ in r) r_.isKinematic = true;
+        foreach (Rigidbody body in bodies) body.isKinematic = true;
 
         StartCoroutine(Play());
     }
