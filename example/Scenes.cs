@@ -61,7 +61,7 @@ public static class Scenes
         Label("LevelName", display, "");
         Circles(display);
         Make("Skull", display);
-        Make("PlayButton", display).AddComponent<Button>();
+        Button("PlayButton", display);
         display.SetActive(false);
 
         GameObject settingsObject = Make("Settings", canvas);
@@ -72,16 +72,14 @@ public static class Scenes
         GameObject hardMode = Make("HardMode", settingsObject);
         hardMode.AddComponent<Toggle>();
         hardMode.AddComponent<HardModeToggle>();
-        Make("ResetHighScores", settingsObject).AddComponent<Button>().onClick.AddListener(settings.OpenDialog);
+        Button("ResetHighScores", settingsObject).onClick.AddListener(settings.OpenDialog);
         GameObject dialog = Make("Dialog", settingsObject);
-        Make("Yes", dialog).AddComponent<Button>().onClick.AddListener(settings.ResetHighScores);
-        Make("No", dialog).AddComponent<Button>().onClick.AddListener(settings.CloseDialog);
+        Button("Yes", dialog).onClick.AddListener(settings.ResetHighScores);
+        Button("No", dialog).onClick.AddListener(settings.CloseDialog);
         dialog.SetActive(false);
         Set(settings, "dialog", dialog);
 
-        GameObject exit = Make("Exit", canvas);
-        exit.AddComponent<Button>();
-        exit.AddComponent<MyButton>().sceneName = "Exit";
+        Button("Exit", canvas).gameObject.AddComponent<MyButton>().sceneName = "Exit";
     }
 
     static Toggle Toggle(string name, GameObject parent, string prefName)
@@ -111,10 +109,10 @@ public static class Scenes
 
         GameObject panel = Make("Panel", level.canvas);
         Text text = Label("Text", panel, "");
-        Make("Continue", panel).AddComponent<Button>().onClick.AddListener(tutorial.Continue);
+        Button("Continue", panel).onClick.AddListener(tutorial.Continue);
         panel.SetActive(false);
-        Make("Previous", level.canvas).AddComponent<Button>().onClick.AddListener(tutorial.Back);
-        Make("Skip", level.canvas).AddComponent<Button>().onClick.AddListener(tutorial.Skip);
+        Button("Previous", level.canvas).onClick.AddListener(tutorial.Back);
+        Button("Skip", level.canvas).onClick.AddListener(tutorial.Skip);
 
         GameObject[] hints = new GameObject[4];
         string[] names = { "ResetHint", "BackHint", "FrontHint", "TuckHint" };
